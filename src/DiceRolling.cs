@@ -61,9 +61,8 @@ public class DiceRolling : MonoBehaviour
         }
         else if (NumbOfDice == 2)
         {
-            // This is a single uniform draw from 1 to 12, not the sum of two dice. A total of 1 is
-            // possible, and every total is equally likely.
-            Roll = Random.Range(1, 13); // Rolls for 2 dice (1-12)
+            // The sum of two dice, so totals near 7 come up most often.
+            Roll = Random.Range(1, 7) + Random.Range(1, 7); // Rolls for 2 dice (2-12)
         }
 
         print("Rolled: " + Roll);

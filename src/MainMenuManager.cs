@@ -9,6 +9,11 @@ public class MainMenuManager : MonoBehaviour
 {
     public void StartGame()
     {
+        // A new game: there is no DataManager yet on the first start
+        if (DataManager.Instance != null)
+        {
+            DataManager.Instance.ResetAllData();
+        }
         SceneManager.LoadScene("Board");
     }
 

@@ -51,19 +51,6 @@ public class MinigameLoader : MonoBehaviour
     {
         // Check if we're on the board scene
         isCurrentlyOnBoardScene = SceneManager.GetActiveScene().name == "Board";
-
-        if (isCurrentlyOnBoardScene)
-        {
-            // Find the current player's mover
-            TurnManager turnManager = FindObjectOfType<TurnManager>();
-            // If the index is out of range or there is no TurnManager, activePlayer stays null.
-            // GetPlayerIndex then falls back to player 0.
-            if (turnManager != null && turnManager.currentPlayerIndex >= 0 &&
-                turnManager.players != null && turnManager.players.Count > turnManager.currentPlayerIndex)
-            {
-                activePlayer = turnManager.players[turnManager.currentPlayerIndex];
-            }
-        }
     }
 
     void Update()
@@ -97,12 +84,21 @@ public class MinigameLoader : MonoBehaviour
             return;
         }
 
+        // Find the mover of the player whose turn it is now
+        TurnManager turnManager = FindObjectOfType<TurnManager>();
+        // If the index is out of range or there is no TurnManager, activePlayer stays null.
+        // GetPlayerIndex then falls back to player 0.
+        if (turnManager != null && turnManager.currentPlayerIndex >= 0 &&
+            turnManager.players != null && turnManager.players.Count > turnManager.currentPlayerIndex)
+        {
+            activePlayer = turnManager.players[turnManager.currentPlayerIndex];
+        }
+
         // Set current player index in DataManager
         DataManager.Instance.CurrentPlayerIndex = GetPlayerIndex(activePlayer);
 
         // Save player position and score before leaving
         DataManager.Instance.ReturningFromMinigame = true;
-        TurnManager turnManager = FindObjectOfType<TurnManager>();
         if (turnManager != null && turnManager.players != null)
         {
             for (int i = 0; i < turnManager.players.Count; i++)

@@ -51,10 +51,9 @@ public class Timer : MonoBehaviour
     void OnTimerEnd()
     {
         Debug.Log("Timer has ended!");
-        // This flag goes to PlayerPrefs rather than DataManager. No bonus points are saved when
-        // time runs out.
-        PlayerPrefs.SetInt("ReturningFromMinigame", 1);
-        PlayerPrefs.Save();
+        // The return flag goes to DataManager, where the board reads it. No bonus points are saved
+        // when time runs out.
+        DataManager.Instance.ReturningFromMinigame = true;
         Debug.Log("Set ReturningFromMinigame flag to 1");
         SceneManager.LoadScene("Board");
     }
