@@ -54,7 +54,7 @@ public static class Scenes
     {
         new GameObject("DataManager").AddComponent<DataManager>();
         new GameObject("TempParent").AddComponent<TempParent>();
-        // TurnManager's object comes first, as its Start hands the first turn out
+        // TurnManager's object comes first: its Start runs first, so player 2's dice start on its first turn
         GameObject turnObject = new GameObject("TurnManager");
         AddSettingsOverlay();
 

@@ -88,7 +88,7 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault(c => c != null);
+        public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault();
 
         public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 
