@@ -159,11 +159,12 @@ public class ClickToDestroy : MonoBehaviour
                 {
                     Debug.Log("Wrong book clicked!");
 
-                    // Destroy particle effect and book
+                    // Destroy particle effect and book, and take it out of the order
                     if (activeEffects.ContainsKey(clickedObject))
                     {
                         Destroy(activeEffects[clickedObject]);
                         Destroy(clickedObject);
+                        clickOrder.Remove(clickedObject);
                     }
 
                     wrongClickCount++;

@@ -228,6 +228,12 @@ public class GameTests
         Assert.True(Vector3.Distance(camera.position, new Vector3(14, 26.88f, 0)) < 0.5f);
     }
 
+    static List<GameObject> Glowing() => Host.Objects.Where(o => o.name == "ParticleEffect(Clone)").Select(o => o.transform.parent.gameObject).ToList();
+
+    static List<GameObject> BookOrder(List<GameObject> glowing) => Text("BookOrder").Split('\n', StringSplitOptions.RemoveEmptyEntries)
+        .Select(line => glowing.Single(book => line.Contains(book.GetComponent<Renderer>().material.name + " Book")))
+        .ToList();
+
     // A click on a scenery book costs nothing; each click on a book out of turn costs a point;
     // the third one ends the round
     [Theory]
@@ -239,10 +245,8 @@ public class GameTests
     {
         PlayOneTurnEach();
         Press(KeyCode.X);
-        List<GameObject> glowing = Host.Objects.Where(o => o.name == "ParticleEffect(Clone)").Select(o => o.transform.parent.gameObject).ToList();
-        List<GameObject> order = Text("BookOrder").Split('\n', StringSplitOptions.RemoveEmptyEntries)
-            .Select(line => glowing.Single(book => line.Contains(book.GetComponent<Renderer>().material.name + " Book")))
-            .ToList();
+        List<GameObject> glowing = Glowing();
+        List<GameObject> order = BookOrder(glowing);
         ClickOn(Host.Find("SceneryBook1"));
         GameObject plainBook = Host.Objects.First(o => o.CompareTag("Book") && !glowing.Contains(o));
         for (int i = 0; i < wrongClicks; i++)
@@ -256,6 +260,20 @@ public class GameTests
         Host.Run(0.5f);
         AssertPlayer(1, 1, 5 + points);
         AssertPlayer(2, 3, -3);
+    }
+
+    // A listed book clicked out of turn is gone, and the round goes on without it
+    [Fact]
+    public void LibraryFinishesAfterAListedBookIsClickedOutOfTurn()
+    {
+        PlayOneTurnEach();
+        Press(KeyCode.X);
+        List<GameObject> order = BookOrder(Glowing());
+        ClickOn(order[1]);
+        order.ForEach(ClickOn);
+        Host.Run(3.2f);
+        Assert.Equal("Board", Scene);
+        AssertPlayer(1, 1, 15);
     }
 
     [Fact]
