@@ -25,8 +25,7 @@ public class BallTestScript : MonoBehaviour
         SetupBall();
         
         // Find the BallCollision component which contains goals
-        BallCollision foundCollision = FindObjectOfType<BallCollision>();
-        GameObject ballCollisionObject = foundCollision != null ? foundCollision.gameObject : null;
+        GameObject ballCollisionObject = FindObjectOfType<BallCollision>()?.gameObject;
         if (ballCollisionObject != null)
         {
             ballCollision = ballCollisionObject.GetComponent<BallCollision>();
@@ -41,9 +40,8 @@ public class BallTestScript : MonoBehaviour
     private void SetupBall()
     {
         // Requires an object tagged Player with a Rigidbody.
-        GameObject ball = GameObject.FindGameObjectWithTag("Player");
-        _ball = ball;
-        rb = ball.GetComponent<Rigidbody>();
+        _ball = GameObject.FindGameObjectWithTag("Player");
+        rb = _ball.GetComponent<Rigidbody>();
         ResetBall();
     }
 

@@ -363,7 +363,7 @@ public class PlayerMover : MonoBehaviour
         DataManager.Instance.CurrentPlayerIndex = playerIndex;
 
         // Update DataManager with current score
-        DataManager.Instance.AddPlayerScore(playerIndex, this._points - DataManager.Instance.GetPlayerScore(playerIndex));
+        DataManager.Instance.AddPlayerScore(playerIndex, _points - DataManager.Instance.GetPlayerScore(playerIndex));
 
         // Make sure all players' data is saved
         if (turnManager != null && turnManager.players != null)
@@ -386,7 +386,7 @@ public class PlayerMover : MonoBehaviour
             }
         }
 
-        Debug.Log($"Saved player {playerIndex + 1} position: {CurrentWaypointIndex}, Points: {this._points}");
+        Debug.Log($"Saved player {playerIndex + 1} position: {CurrentWaypointIndex}, Points: {_points}");
     }
 
     // Method for handling minigame rewards
