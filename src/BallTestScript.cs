@@ -25,11 +25,10 @@ public class BallTestScript : MonoBehaviour
         SetupBall();
         
         // Find the BallCollision component which contains goals
-        GameObject ballCollisionObject = FindObjectOfType<BallCollision>()?.gameObject;
-        if (ballCollisionObject != null)
+        ballCollision = FindObjectOfType<BallCollision>();
+        if (ballCollision != null)
         {
-            ballCollision = ballCollisionObject.GetComponent<BallCollision>();
-            Debug.Log("Goal counter found: " + ballCollisionObject.name);
+            Debug.Log("Goal counter found: " + ballCollision.gameObject.name);
         }
         else
         {
